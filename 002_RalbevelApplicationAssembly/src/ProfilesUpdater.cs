@@ -1,0 +1,11 @@
+using Ralbevel.ApplicationUtils;
+
+namespace Ralbevel.ApplicationAssembly
+{
+    public class ProfilesUpdater
+    {
+        public ProfilesUpdater()
+        {
+        }
+    }
+}
