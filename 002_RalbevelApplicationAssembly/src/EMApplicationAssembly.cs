@@ -559,6 +559,7 @@ namespace Ralbevel.ApplicationAssembly
                 {
                 }
             }
+            CheckProfilesCompleted();
         }
 
         private void CheckProfilesCompleted()

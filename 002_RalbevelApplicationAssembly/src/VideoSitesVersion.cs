@@ -52,7 +52,7 @@ namespace Ralbevel.ApplicationAssembly
             return bNewVersionFound;
         }
 
-        private string GetCurrentVersion()
+        public string GetCurrentVersion()
         {
             System.Version ver = AppHelper.GetGACVersion("HDX4VideoSites, Version=1.0.8.124, Culture=neutral, PublicKeyToken=b33f3752cf2ac3e6");
             string sVersion = ver.ToString();

@@ -266,7 +266,7 @@ namespace MobileVideo4
 			// No Profiles show warning
 			if (ctrlOutputFormat.hasProfiles == false)
 			{
-				appAssembly.ShowMessageDialog(Ralbevel.Localization.TranslationManager.Instance.Translate("IDS_DLG_T0_NO_PROFILES").ToString(), Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageBoxImage.Warning);
+				appAssembly.ShowMessageDialog(Ralbevel.Localization.TranslationManager.Instance.Translate("IDS_DLG_T0_NO_PROFILES").ToString(), Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageBoxImage.Warning);
 			}
 		}
 

@@ -53,6 +53,7 @@ namespace MobileVideo4
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
+            this.DialogResult = false;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

@@ -10,7 +10,6 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.IO;
-using MediaPlayerWrapper;
 using System.Windows.Resources;
 using System.Windows.Markup;
 using MediaConverterWrapper;
@@ -72,7 +71,7 @@ namespace MobileVideo4
             {
                 string sMessage = Ralbevel.Localization.TranslationManager.Instance.GetString("IDS_MSG_T0_NO_ENTRIES_FOUND");
                 mainWindow.appAssembly.ShowMessageDialog(sMessage, 
-                                                        Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageDialogButtons.OK, 
+                                                        Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageDialogButtons.ButtonOk, 
                                                         Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageBoxImage.Warning);
                 return;
             }
@@ -112,7 +111,7 @@ namespace MobileVideo4
             {
                 string sMessage = Ralbevel.Localization.TranslationManager.Instance.GetString("IDS_MSG_T0_NO_ENTRIES_SELECTED");
                 mainWindow.appAssembly.ShowMessageDialog(sMessage, 
-                                                        Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageDialogButtons.OK, 
+                                                        Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageDialogButtons.ButtonOk, 
                                                         Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageBoxImage.Warning);
                 return;
             }

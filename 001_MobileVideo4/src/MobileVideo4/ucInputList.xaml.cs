@@ -22,10 +22,9 @@ using Interop.HDX4MediaPlayer2;
 using System.Windows.Forms;
 
 using MediaRevealWrapper;
-using Interop.HDX4MediaRevealLib;
 
 
-using Ralbevel.ApplicationAssembly.EMApplicationAssembly;
+using static Ralbevel.ApplicationAssembly.EMApplicationAssembly;
 using Ralbevel.Localization;
 
 
@@ -395,7 +394,7 @@ namespace MobileVideo4
             {
                 // No VIDEO_TS.IFO found!
                 string text = TranslationManager.Instance.GetString("IDS_MSG_T0_NO_DVD");
-                mainWindow.appAssembly.ShowMessageDialog(text, EMMessageDialogButtons.Ok, EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(text, EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
             }
         }
         #endregion
@@ -446,7 +445,7 @@ namespace MobileVideo4
             {
                 // No VIDEO_TS.IFO found!
                 string text = TranslationManager.Instance.GetString("IDS_MSG_T0_NO_DVD");
-                mainWindow.appAssembly.ShowMessageDialog(text, EMMessageDialogButtons.Ok, EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(text, EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
                 return;
             }
 
@@ -457,7 +456,7 @@ namespace MobileVideo4
                 // DVD is CSS!
                 // show messagebox and return!
                 string text = TranslationManager.Instance.GetString("IDS_MSG_T0_CSS_DVD");
-                mainWindow.appAssembly.ShowMessageDialog(text, EMMessageDialogButtons.Ok, EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(text, EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
                 return;
             }
 
@@ -944,7 +943,7 @@ namespace MobileVideo4
             {
                 // Output path does not exists
                 string text = TranslationManager.Instance.GetString("IDS_MSG_T0_INVALID_PATH");
-                mainWindow.appAssembly.ShowMessageDialog(text, EMMessageDialogButtons.Ok, EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(text, EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
                 return;
             }
 
