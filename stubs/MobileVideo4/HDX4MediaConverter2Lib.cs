@@ -63,11 +63,6 @@ namespace HDX4MediaConverter2Lib
             }
         }
 
-        public bool IsRunning
-        {
-            get { return worker != null; }
-        }
-
         /// <summary>
         /// Starts the queued jobs on a worker thread and returns at once.
         /// </summary>

@@ -30,11 +30,6 @@ namespace Interop.HDX4MediaPlayer2
             get { return state; }
         }
 
-        public string Source
-        {
-            get { return source; }
-        }
-
         public void SetVideoWindow(IntPtr hwnd)
         {
             videoWindow = hwnd;

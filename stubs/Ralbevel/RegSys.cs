@@ -15,12 +15,10 @@ namespace Ralbevel.Registration.RegSys
             Registered
         }
 
-        private readonly int demoDays;
         private readonly int trialDays;
 
         public RegSys(int demoDays, int trialDays)
         {
-            this.demoDays = demoDays;
             this.trialDays = trialDays;
         }
 
