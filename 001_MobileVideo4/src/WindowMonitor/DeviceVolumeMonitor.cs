@@ -8,7 +8,7 @@ namespace WindowMonitor
     /// Watches a native window through a _DeviceVolumeMonitor attached to its handle; while
     /// Enabled, what the window reports is raised as OnVolumeEvent.
     /// </summary>
-    public class DeviceVolumeMonitor : IDisposable
+    public class DeviceVolumeMonitor
     {
         private _DeviceVolumeMonitor fInternal;
         private bool fEnabled = true;
@@ -32,15 +32,6 @@ namespace WindowMonitor
             if (OnVolumeEvent != null)
             {
                 OnVolumeEvent(aEvent, aMask);
-            }
-        }
-
-        public void Dispose()
-        {
-            if (fInternal != null)
-            {
-                fInternal.ReleaseHandle();
-                fInternal = null;
             }
         }
     }

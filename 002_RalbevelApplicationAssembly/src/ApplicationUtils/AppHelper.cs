@@ -81,21 +81,27 @@ namespace Ralbevel.ApplicationUtils
         {
             foreach (RegistryKey root in roots)
             {
-                try
-                {
-                    using (RegistryKey key = root.OpenSubKey(RegistryPath(subKey)))
-                    {
-                        object value = key == null ? null : key.GetValue(name);
-                        if (value != null)
-                            return value.ToString();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    Trace.WriteLine(ex.Message, "AppHelper");
-                }
+                object value = GetRegistryValue(root, subKey, name);
+                if (value != null)
+                    return value.ToString();
             }
             return defaultValue;
+        }
+
+        private object GetRegistryValue(RegistryKey root, string subKey, string name)
+        {
+            try
+            {
+                using (RegistryKey key = root.OpenSubKey(RegistryPath(subKey)))
+                {
+                    return key == null ? null : key.GetValue(name);
+                }
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex.Message, "AppHelper");
+                return null;
+            }
         }
 
         public void SetRegistryString(string subKey, string name, string value)
@@ -108,14 +114,11 @@ namespace Ralbevel.ApplicationUtils
 
         public int GetRegistryInt(string subKey, string name, int defaultValue)
         {
+            object value = GetRegistryValue(Registry.CurrentUser, subKey, name);
             try
             {
-                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegistryPath(subKey)))
-                {
-                    object value = key == null ? null : key.GetValue(name);
-                    if (value != null)
-                        return Convert.ToInt32(value);
-                }
+                if (value != null)
+                    return Convert.ToInt32(value);
             }
             catch (Exception ex)
             {
