@@ -74,7 +74,11 @@ namespace DiscBurner
             if (worker != null)
                 return;
             cancel = false;
-            string disc = Path.Combine(DiscFolder, string.IsNullOrEmpty(volumeLabel) ? "DISC" : volumeLabel);
+            // The disc is one folder directly inside DiscFolder, whatever the label holds.
+            string folder = volumeLabel ?? "";
+            foreach (char c in Path.GetInvalidFileNameChars())
+                folder = folder.Replace(c, '_');
+            string disc = Path.Combine(DiscFolder, folder.Trim('.', ' ').Length == 0 ? "DISC" : folder);
             worker = new Thread(delegate () { Work(disc, paths); });
             worker.IsBackground = true;
             worker.Start();

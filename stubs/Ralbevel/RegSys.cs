@@ -1,6 +1,7 @@
 // STAND-IN for the maker's licence system (registration model 1 to 3), which can't be had here.
-// It is never registered: it refuses every serial, reports no update days and no feature flags,
-// and counts the trial days from the first start it records. Not the real licence system.
+// It is never registered: it refuses every serial, sets no feature flags, and counts the trial
+// days from the first start it records. Its update days are -1, no limit, so the update,
+// video-site and profile checks run. Not the real licence system.
 using System;
 using System.IO;
 

@@ -8,8 +8,6 @@ namespace Ralbevel.WebServices
     {
         private static readonly ServiceManager instance = new ServiceManager();
 
-        private int demoDays;
-        private int trialDays;
         private EMApplicationAssembly.EMREGSYSMODEL model;
 
         public static ServiceManager Instance
@@ -19,8 +17,6 @@ namespace Ralbevel.WebServices
 
         public void Init(int demoDays, int trialDays, EMApplicationAssembly.EMREGSYSMODEL model)
         {
-            this.demoDays = demoDays;
-            this.trialDays = trialDays;
             this.model = model;
         }
 
