@@ -106,9 +106,14 @@ namespace Ralbevel.ApplicationUtils
 
         public void SetRegistryString(string subKey, string name, string value)
         {
+            SetRegistryValue(subKey, name, value, RegistryValueKind.String);
+        }
+
+        private void SetRegistryValue(string subKey, string name, object value, RegistryValueKind kind)
+        {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RegistryPath(subKey)))
             {
-                key.SetValue(name, value, RegistryValueKind.String);
+                key.SetValue(name, value, kind);
             }
         }
 
@@ -129,10 +134,7 @@ namespace Ralbevel.ApplicationUtils
 
         public void SetRegistryInt(string subKey, string name, int value)
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RegistryPath(subKey)))
-            {
-                key.SetValue(name, value, RegistryValueKind.DWord);
-            }
+            SetRegistryValue(subKey, name, value, RegistryValueKind.DWord);
         }
 
         /// <summary>
