@@ -475,6 +475,20 @@ namespace Ralbevel.ApplicationAssembly
             string sUser = AppHelper.Instance.GetRegistryString("", "ProfileUSER", null, new RegistryKey[] { Registry.LocalMachine, Registry.CurrentUser });
             string sPW = AppHelper.Instance.GetRegistryString("", "ProfilePW", null, new RegistryKey[] { Registry.LocalMachine, Registry.CurrentUser });
 
+            // Decrypt information
+            try
+            {
+                string sDecrUrl = Encryption.DecryptString(sUrl, Encryption.c_sCryptKey);
+                string sDecrUser = Encryption.DecryptString(sUser, Encryption.c_sCryptKey);
+                string sDecrPW = Encryption.DecryptString(sPW, Encryption.c_sCryptKey);
+                sUrl = sDecrUrl;
+                sUser = sDecrUser;
+                sPW = sDecrPW;
+            }
+            catch
+            {
+            }
+
             string fullURL = sUrl;
             string getData = null;
             while (fullURL.EndsWith("/")) // strip slashes at the end
@@ -490,12 +504,16 @@ namespace Ralbevel.ApplicationAssembly
                 response = (FtpWebResponse)request.GetResponse();
 
                 //Data stream
-                StreamReader sr = new StreamReader(response.GetResponseStream());
-
-                getData = sr.ReadToEnd(); // get all at once
+                using (StreamReader sr = new StreamReader(response.GetResponseStream()))
+                    getData = sr.ReadToEnd(); // get all at once
             }
             catch
             {
+            }
+            finally
+            {
+                if (response != null)
+                    response.Close();
             }
 
             profilesUpdateList = getData;

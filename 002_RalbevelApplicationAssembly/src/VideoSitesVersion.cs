@@ -101,6 +101,10 @@ namespace Ralbevel.ApplicationAssembly
             {
                 sVersionFile = null;
             }
+            finally
+            {
+                client.Dispose();
+            }
             return sVersionFile;
         }
 
