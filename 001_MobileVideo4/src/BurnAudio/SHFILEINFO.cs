@@ -11,7 +11,7 @@ namespace BurnAudio
         /// SHGetFileInfo fills.
         /// </summary>
         public IntPtr hIcon;						//Handle to icon
-        public IntPtr iIcon;						//Index of the icon
+        public int iIcon;						//Index of the icon
         public uint dwAttributes;               //SFGAO_ pass to SHGetFileInfo() function to retrive specific information
 		  [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
         public String szDisplayName;

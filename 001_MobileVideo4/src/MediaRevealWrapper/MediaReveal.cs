@@ -979,12 +979,13 @@ namespace MediaRevealWrapper
 
                 // DriveInfo accepts only drive-letter paths, so UNC paths are handled before it.
                 // Both directory branches name the DVD after the folder two levels above the given
-                // path, which must therefore have at least two parent levels.
+                // path, or after the root where the IFO file lies directly in it.
                 if (strFolder.StartsWith("\\"))
                 {
                     System.IO.DirectoryInfo dirinfo = new System.IO.DirectoryInfo(strFolder);
                     dirinfo = dirinfo.Parent;
-                    dirinfo = dirinfo.Parent;
+                    if (dirinfo.Parent != null)
+                        dirinfo = dirinfo.Parent;
                     strDVD = dirinfo.Name;
                 }
                 else
@@ -997,7 +998,8 @@ namespace MediaRevealWrapper
                     {
                         System.IO.DirectoryInfo dirinfo = new System.IO.DirectoryInfo(strFolder);
                         dirinfo = dirinfo.Parent;
-                        dirinfo = dirinfo.Parent;
+                        if (dirinfo.Parent != null)
+                            dirinfo = dirinfo.Parent;
                         strDVD = dirinfo.Name;
                     }
                 }

@@ -302,9 +302,14 @@ namespace MobileVideo4
 		private void ShowSplash()
 		{
 			wndSplash wSplash = new wndSplash();
+			// In front of the main window, which is shown while the splash is up
+			wSplash.Topmost = true;
 			wSplash.Show();
-			System.Threading.Thread.Sleep(2000);
-			wSplash.Close();
+			// A timer closes it after two seconds, so the window thread is free to draw meanwhile.
+			System.Windows.Threading.DispatcherTimer splashTimer = new System.Windows.Threading.DispatcherTimer();
+			splashTimer.Interval = TimeSpan.FromSeconds(2);
+			splashTimer.Tick += delegate { splashTimer.Stop(); wSplash.Close(); };
+			splashTimer.Start();
 		}
 
 		/// <summary>

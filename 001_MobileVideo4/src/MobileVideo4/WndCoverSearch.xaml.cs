@@ -171,8 +171,8 @@ namespace MobileVideo4
 
         private void listboxCover_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Apply stays disabled until an item is selected, because it casts SelectedItem.
-            BtnApply.IsEnabled = true;
+            // Apply is enabled only while an item is selected, because it casts SelectedItem.
+            BtnApply.IsEnabled = listboxCover.SelectedItem != null;
         }
 
         // scale cover to fixed size
@@ -223,8 +223,15 @@ namespace MobileVideo4
                     // and the list items receive.
                     this.sCurCoverPath = sTempFile;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    // Nothing is applied and the dialog stays open, so another cover can be chosen.
+                    mainWindow.appAssembly.ShowMessageDialog(ex.Message, Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMMessageBoxImage.Error);
+                    return;
+                }
+                finally
+                {
+                    webon.Dispose();
                 }
             }
 

@@ -228,6 +228,8 @@ namespace MobileVideo4
                 // fields because TagWrite runs later, from the stop event, after this item is gone
                 // from scope.
                 bConvertCanceled = false;
+                // Set again by this item's progress, so its tags go to no earlier item's file
+                sCurConvertPath = null;
                 iSelectedCur++;
                 if (mainWindow.ctrlInputList.inputList.Items[iCurConvertIndex].GetType() == typeof(ucInputItem))
                 {
@@ -318,8 +320,7 @@ namespace MobileVideo4
             string outputDir = mainWindow.ctrlInputList.txtOutputPath.Text; ;
             // The last character of the path is checked so the encoder always gets a directory
             // ending in a backslash.
-            string lastSlash = outputDir.Remove(0, outputDir.Length - 1);
-            if (lastSlash != "\\")
+            if (!outputDir.EndsWith("\\"))
                 outputDir = outputDir + "\\";
 
             cEncoder.AddVideoFile(
@@ -337,6 +338,8 @@ namespace MobileVideo4
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine(ex.Message, "ucConvert");
+                // No stop event follows, so the batch goes on from here.
+                OnConvertStop();
             }
 
         }
@@ -353,8 +356,8 @@ namespace MobileVideo4
             // and -1 are passed instead.
             if (curTitle.iNumberOfChapters == 0)
             {
-                dStartTime = curTitle.lStartTime / 10000000;
-                dStopTime = (curTitle.lStartTime + curTitle.lDuration) / 10000000;
+                dStartTime = curTitle.lStartTime / 10000000.0;
+                dStopTime = (curTitle.lStartTime + curTitle.lDuration) / 10000000.0;
             }
             else
             {
@@ -369,8 +372,7 @@ namespace MobileVideo4
 
             // Trim output path string
             string outputDir = mainWindow.ctrlInputList.txtOutputPath.Text; ;
-            string lastSlash = outputDir.Remove(0, outputDir.Length - 1);
-            if (lastSlash != "\\")
+            if (!outputDir.EndsWith("\\"))
                 outputDir = outputDir + "\\";
 
             cEncoder.AddVideoDVD(
@@ -389,6 +391,8 @@ namespace MobileVideo4
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine(ex.Message, "ucConvert");
+                // No stop event follows, so the batch goes on from here.
+                OnConvertStop();
             }
 
         }
@@ -402,8 +406,8 @@ namespace MobileVideo4
 
             if (curChapter.iNumberOfChapters == 0)
             {
-                dStartTime = curChapter.lStartTime / 10000000;
-                dStopTime = (curChapter.lStartTime + curChapter.lDuration) / 10000000;
+                dStartTime = curChapter.lStartTime / 10000000.0;
+                dStopTime = (curChapter.lStartTime + curChapter.lDuration) / 10000000.0;
             }
             else
             {
@@ -416,8 +420,7 @@ namespace MobileVideo4
 
             // Trim output path string
             string outputDir = mainWindow.ctrlInputList.txtOutputPath.Text; ;
-            string lastSlash = outputDir.Remove(0, outputDir.Length - 1);
-            if (lastSlash != "\\")
+            if (!outputDir.EndsWith("\\"))
                 outputDir = outputDir + "\\";
 
             cEncoder.AddVideoDVD(
@@ -436,6 +439,8 @@ namespace MobileVideo4
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine(ex.Message, "ucConvert");
+                // No stop event follows, so the batch goes on from here.
+                OnConvertStop();
             }
         }
 

@@ -46,8 +46,8 @@ namespace MobileVideo4
         public ucInputList()
         {
             // Each filter is a description|pattern pair, as the Windows Forms dialog expects. The
-            // drop and folder handlers also test extensions with a plain substring search over
-            // this whole string, so any text found anywhere in it passes.
+            // drop and folder handlers also take a file only if "*" and its extension is one of
+            // the patterns in this string.
             stdFileFilter = "*.avi, *.asf, *.flv, *.divx, *.wmv, *.mkv, *.mov, *.mpg, *.mpeg, *.ts, *.mts, *.m2ts, *.mp4, *.3gp, *.3g2" + "|" +
                         "*.avi;*.asf;*.flv;*.divx;*.wmv;*.mkv;*.mov;*.mpg;*.mpeg;*.ts;*.mts;*.m2ts;*.mp4;*.3gp;*.3g2" + "|" +
                         "*.*" + "|" +
@@ -141,11 +141,11 @@ namespace MobileVideo4
                 {
                     string ex = filename;
                     // With no dot in the path, LastIndexOf gives -1 and Remove(0, 0) keeps the
-                    // full path, which is then searched for in the filter string.
+                    // full path, which matches no pattern of the filter string.
                     int i = ex.LastIndexOf(".");
                     ex = ex.Remove(0, i + 1);
                     // add video files only to playlist:
-                    if (stdFileFilter.Contains(ex.ToLower()))
+                    if (Array.IndexOf(stdFileFilter.Replace(" ", "").Split('|', ';', ','), "*." + ex.ToLower()) >= 0)
                     {
                         AddFile(filename);
                     }
@@ -222,15 +222,15 @@ namespace MobileVideo4
             // Allow recursive dirs or not.
             FileInfo[] fi = null;
 
-            // This is always true, so folders are always scanned recursively. Any exception from
-            // the scan, for example an unreadable subfolder, drops the whole scan.
+            // This is always true, so folders are always scanned recursively. A subfolder that
+            // can't be read, such as a system folder of a drive root, is passed over.
             bool bTemp = true;
 
             if (bTemp == true)
             {
                 try
                 {
-                    fi = di.GetFiles("*.*", SearchOption.AllDirectories);
+                    fi = GetFilesRecursive(di).ToArray();
                 }
                 catch
                 {
@@ -255,12 +255,28 @@ namespace MobileVideo4
             foreach (FileInfo f in fi)
             {
                 // nur Fileendungen die auch abgespielt werden können!
-                if (f.Extension.Length > 0 && stdFileFilter.Contains(f.Extension.ToLower()))
+                if (f.Extension.Length > 0 && Array.IndexOf(stdFileFilter.Replace(" ", "").Split('|', ';', ','), "*" + f.Extension.ToLower()) >= 0)
                 {
                     string file = f.FullName;
                     AddFile(file);
                 }                    
             }
+        }
+
+        // The files of a folder and of its subfolders that can be read.
+        private static List<FileInfo> GetFilesRecursive(DirectoryInfo di)
+        {
+            List<FileInfo> files = new List<FileInfo>();
+            try
+            {
+                files.AddRange(di.GetFiles("*.*"));
+                foreach (DirectoryInfo sub in di.GetDirectories())
+                    files.AddRange(GetFilesRecursive(sub));
+            }
+            catch
+            {
+            }
+            return files;
         }
         #endregion
 
@@ -293,7 +309,8 @@ namespace MobileVideo4
 
             //Filename
             string sFilename = filename.Remove(0, filename.LastIndexOf("\\") + 1);
-            sFilename = sFilename.Remove(sFilename.LastIndexOf("."));
+            if (sFilename.LastIndexOf(".") >= 0)
+                sFilename = sFilename.Remove(sFilename.LastIndexOf("."));
             di.FileName = sFilename;
 
             //Extension
@@ -936,10 +953,9 @@ namespace MobileVideo4
         {
             // Check if a valid output directory is selected
 
-            DirectoryInfo di = new DirectoryInfo(txtOutputPath.Text);
             // Conversion starts only if the output folder exists and a file can actually be
-            // created there. Existence alone does not prove write access.
-            if (di.Exists == false || IsDirectoryWritable(txtOutputPath.Text) == false)
+            // created there. Existence alone does not prove write access; an empty path is missing.
+            if (Directory.Exists(txtOutputPath.Text) == false || IsDirectoryWritable(txtOutputPath.Text) == false)
             {
                 // Output path does not exists
                 string text = TranslationManager.Instance.GetString("IDS_MSG_T0_INVALID_PATH");
@@ -1010,9 +1026,9 @@ namespace MobileVideo4
             try
             {
                 var tagArtists = fileTag.Tag.Artists;
-                // If the artist list is empty, indexing it throws. The catch then skips title,
-                // album, track, year and comment as well, so all of them stay null for that file.
-                tagMetaArtist = tagArtists[0];
+                // An empty artist list leaves the artist null.
+                if (tagArtists.Length > 0)
+                    tagMetaArtist = tagArtists[0];
                 tagMetaTitle = fileTag.Tag.Title;
                 tagMetaAlbum = fileTag.Tag.Album;
                 // A missing track or year reads as 0, so those fields become "0" rather than null.
@@ -1034,8 +1050,8 @@ namespace MobileVideo4
 
                 // Only the first embedded picture is used; the break ends the loop after one save.
                 // The file name is random and always ends in ".jpg", in the folder given by
-                // g_sCoverPath. If decoding or saving throws, the catch leaves tagTempCoverPath
-                // holding whatever was assigned before the failure.
+                // g_sCoverPath. If decoding or saving throws, the image is still disposed and the
+                // catch clears tagTempCoverPath, so the item gets no cover that was not saved.
                 foreach (TagLib.IPicture pic in pictures)
                 {
 
@@ -1045,9 +1061,15 @@ namespace MobileVideo4
                     System.Drawing.Image img;
                     img = System.Drawing.Image.FromStream(ms);
                     // Erzeugt temporäre Datei!
-                    tagTempCoverPath = Path.Combine(mainWindow.g_sCoverPath, Path.GetRandomFileName() + ".jpg");
-                    img.Save(tagTempCoverPath);
-                    img.Dispose();
+                    try
+                    {
+                        tagTempCoverPath = Path.Combine(mainWindow.g_sCoverPath, Path.GetRandomFileName() + ".jpg");
+                        img.Save(tagTempCoverPath);
+                    }
+                    finally
+                    {
+                        img.Dispose();
+                    }
                     img = null;
                     break;
                 }
@@ -1055,6 +1077,7 @@ namespace MobileVideo4
             catch
             {
                 // Ignore all missing cover art files
+                tagTempCoverPath = null;
             }
         }
         #endregion

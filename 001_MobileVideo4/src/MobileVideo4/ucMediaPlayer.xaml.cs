@@ -100,7 +100,8 @@ namespace MobileVideo4
 
         private void videoMonitor_OnVolumeEvent(bool aEvent, int aMask)
         {
-            if (player == null)
+            // A double-click comes with an empty drive mask, a volume's arrival or removal with its own.
+            if (player == null || aMask != 0)
                 return;
             if (player.State == PlayerState.Playing)
                 player.Pause();

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 using System.Windows.Forms;
 
@@ -32,8 +33,8 @@ namespace WindowMonitor {
 
       private object lockObject = new object();
       /// <summary>
-      /// Handles only left double clicks, and only while the monitor is enabled; the device change
-      /// and right double click constants are not checked here.
+      /// While the monitor is enabled, a volume's arrival or removal raises its event with the
+      /// volume's drive mask, and a left double click raises one with an empty mask.
       /// </summary>
       protected override void WndProc(ref System.Windows.Forms.Message aMessage) {
         lock (lockObject)
@@ -46,6 +47,21 @@ namespace WindowMonitor {
           if (aMessage.Msg == WM_LBUTTONDBLCLK && fMonitor.Enabled)
           {
             fMonitor.TriggerEvents(true, 0);
+          }
+
+          // Volume arrival or removal
+          if (aMessage.Msg == WM_DEVICECHANGE && fMonitor.Enabled)
+          {
+            DeviceEvent lEvent = (DeviceEvent)aMessage.WParam.ToInt32();
+            if (lEvent == DeviceEvent.Arrival || lEvent == DeviceEvent.RemoveComplete)
+            {
+              BroadcastHeader lHeader = (BroadcastHeader)Marshal.PtrToStructure(aMessage.LParam, typeof(BroadcastHeader));
+              if (lHeader.Type == DeviceType.Volume)
+              {
+                Volume lVolume = (Volume)Marshal.PtrToStructure(aMessage.LParam, typeof(Volume));
+                fMonitor.TriggerEvents(lEvent == DeviceEvent.Arrival, lVolume.Mask);
+              }
+            }
           }
         }
       }
