@@ -1,7 +1,7 @@
 // STAND-IN for the HDX4 video encoder COM component (an engine), which can't be had here. It does
 // not encode: for each queued job it writes <outputDir><name>.<extension> from the source's bytes
-// on a worker thread, raising start, progress (0 to 1000, over the job and over all jobs) and then
-// stop; an abort ends the run early. On Windows, the component's interop assembly takes its place.
+// on a worker thread, raising progress (0 to 1000, over the job and over all jobs) and then stop;
+// an abort ends the run early. On Windows, the component's interop assembly takes its place.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,15 +9,11 @@ using System.Threading;
 
 namespace HDX4MediaConverter2Lib
 {
-    public delegate void _IMediaConverter2Events_OnStartEventHandler();
-
     public delegate void _IMediaConverter2Events_OnProgressEventHandler(int lJobsProgress, int lJobProgress, int lSegmentProgress,
         int lJobNumber, int lJobsCount, long llDestFileSize, long llFullDestSize, string bstrDestFileName, string bstrSourceFileName,
         int bIsMediaFile, int bIsDVD, int lPassIndex, int lTotalPassNumber);
 
     public delegate void _IMediaConverter2Events_OnStopEventHandler(int lResultCode);
-
-    public delegate void _IMediaConverter2Events_OnErrorEventHandler(int lErrorCode, string bstrErrorText);
 
     public class CMediaConverter2Class
     {
@@ -37,10 +33,8 @@ namespace HDX4MediaConverter2Lib
         private Thread worker = null;
         private volatile bool abort = false;
 
-        public event _IMediaConverter2Events_OnStartEventHandler OnStart;
         public event _IMediaConverter2Events_OnProgressEventHandler OnProgress;
         public event _IMediaConverter2Events_OnStopEventHandler OnStop;
-        public event _IMediaConverter2Events_OnErrorEventHandler OnError;
 
         public void AddFileJob(string bstrSource, string bstrOutputDir, string bstrName, string bstrExtension, string bstrProfile,
             double dCutStart, double dCutStop)
@@ -95,19 +89,15 @@ namespace HDX4MediaConverter2Lib
         private void Work(List<Job> run)
         {
             int result = RESULT_DONE;
-            if (OnStart != null)
-                OnStart();
             for (int i = 0; i < run.Count && result == RESULT_DONE; i++)
             {
                 try
                 {
                     result = Convert(run[i], i, run.Count);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     result = RESULT_ERROR;
-                    if (OnError != null)
-                        OnError(RESULT_ERROR, ex.Message);
                 }
             }
             lock (jobsLock)

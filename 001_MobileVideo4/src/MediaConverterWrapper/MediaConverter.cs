@@ -14,16 +14,12 @@ namespace MediaConverterWrapper
 
         public event MediaConverterProgressEventHandler OnMediaConverterProgress;
         public event MediaConverterStopEventHandler OnMediaConverterStop;
-        public event MediaConverterStartEventHandler OnMediaConverterStart;
-        public event MediaConverterErrorEventHandler OnMediaConverterError;
 
         public MediaConverter()
         {
             encoder = new CMediaConverter2Class();
-            encoder.OnStart += new _IMediaConverter2Events_OnStartEventHandler(encoder_OnStart);
             encoder.OnProgress += new _IMediaConverter2Events_OnProgressEventHandler(encoder_OnProgress);
             encoder.OnStop += new _IMediaConverter2Events_OnStopEventHandler(encoder_OnStop);
-            encoder.OnError += new _IMediaConverter2Events_OnErrorEventHandler(encoder_OnError);
         }
 
         public void AddVideoFile(string source, string name, string outputDir, string extension, string profile,
@@ -53,12 +49,6 @@ namespace MediaConverterWrapper
             encoder.Abort();
         }
 
-        private void encoder_OnStart()
-        {
-            if (OnMediaConverterStart != null)
-                OnMediaConverterStart(this, new MediaConverterStartEventArgs());
-        }
-
         private void encoder_OnProgress(int lJobsProgress, int lJobProgress, int lSegmentProgress, int lJobNumber, int lJobsCount,
             long llDestFileSize, long llFullDestSize, string bstrDestFileName, string bstrSourceFileName, int bIsMediaFile, int bIsDVD,
             int lPassIndex, int lTotalPassNumber)
@@ -73,12 +63,6 @@ namespace MediaConverterWrapper
         {
             if (OnMediaConverterStop != null)
                 OnMediaConverterStop(this, new MediaConverterStopEventArgs(lResultCode));
-        }
-
-        private void encoder_OnError(int lErrorCode, string bstrErrorText)
-        {
-            if (OnMediaConverterError != null)
-                OnMediaConverterError(this, new MediaConverterErrorEventArgs(lErrorCode, bstrErrorText));
         }
     }
 }
