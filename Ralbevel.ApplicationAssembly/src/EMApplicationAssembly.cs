@@ -236,6 +236,7 @@ namespace Ralbevel.ApplicationAssembly
             ServiceManager.Instance.Init(maxDemoDays, maxTrialDays, emRegSysModel);
             ServiceManager.Instance.CheckForPlugin();
         }
+        #endregion
 
         #region CheckUpdate
         public bool CheckUpdateAsync()
@@ -255,7 +256,7 @@ namespace Ralbevel.ApplicationAssembly
 
         private bool CheckUpdateCompleted()
         {
-            if (emRegSysModel == Ralbevel.ApplicationAssembly.EMApplicationAssembly.EMREGSYSMODEL.EMRegSysModelAdvancedFeatures)
+            if (emRegSysModel == EMREGSYSMODEL.EMRegSysModelAdvancedFeatures)
                 updateInfoXML = assemblyRegSys4.GetUpdateInfoXML();
             else
                 updateInfoXML = assemblyRegSys.GetUpdateInfoXML();
@@ -288,13 +289,13 @@ namespace Ralbevel.ApplicationAssembly
             
             // get the installed version of the main setup
             string installedVersion = null;
-            string archfilename = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "install.xml");
+            string installFileName = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "install.xml");
             try
             {
-                XmlDocument arch = new XmlDocument();
-                arch.Load(archfilename);
-                XmlElement rootarch = arch.DocumentElement;
-                XmlNode attr = rootarch.SelectSingleNode("/InstallData/SetupVersion/@Value");
+                XmlDocument install = new XmlDocument();
+                install.Load(installFileName);
+                XmlElement installRoot = install.DocumentElement;
+                XmlNode attr = installRoot.SelectSingleNode("/InstallData/SetupVersion/@Value");
                 installedVersion = attr.Value;
             }
             catch
@@ -333,9 +334,7 @@ namespace Ralbevel.ApplicationAssembly
         {
             bool newVersionFound = false;
 
-            string sCurrentVersion = currentversion;
-            string sServerVersion = serverversion;
-            if (sCurrentVersion == null || sServerVersion == null)
+            if (currentversion == null || serverversion == null)
             {
                 return false;
             }
@@ -344,14 +343,14 @@ namespace Ralbevel.ApplicationAssembly
             int iCurYearVersion = 0;
             int iCurDateVersion = 0;
 
-            ConvertVersionToInt(sCurrentVersion, out iCurMajorVersion, out iCurMinorVersion, out iCurYearVersion, out iCurDateVersion);
+            ConvertVersionToInt(currentversion, out iCurMajorVersion, out iCurMinorVersion, out iCurYearVersion, out iCurDateVersion);
 
             int iMajorVersion = 0;
             int iMinorVersion = 0;
             int iYearVersion = 0;
             int iDateVersion = 0;
 
-            ConvertVersionToInt(sServerVersion, out iMajorVersion, out iMinorVersion, out iYearVersion, out iDateVersion);
+            ConvertVersionToInt(serverversion, out iMajorVersion, out iMinorVersion, out iYearVersion, out iDateVersion);
 
             if ((iCurMajorVersion < iMajorVersion) ||
                 ((iCurMajorVersion == iMajorVersion) && (iCurMinorVersion < iMinorVersion)) ||
@@ -372,7 +371,6 @@ namespace Ralbevel.ApplicationAssembly
             iDateVersion = 0;
 
             int iFieldCount = 1;
-            int iStrPos = 0;
 
             string strNumber = null;
             for (int i = 0; i < sVersion.Length; i++)
@@ -399,12 +397,10 @@ namespace Ralbevel.ApplicationAssembly
                         strNumber = strNumber + sVersion[i];
                         iDateVersion = Convert.ToInt32(strNumber, 10);
                     }
-                    iStrPos++;
                 }
                 else
                 {
                     iFieldCount++;
-                    iStrPos = 0;
                     strNumber = null;
                 }
             }
@@ -763,5 +759,4 @@ namespace Ralbevel.ApplicationAssembly
 
         #endregion
     }
-    #endregion
 }

@@ -79,8 +79,7 @@ namespace Ralbevel.ApplicationAssembly
                     {
                         string value = line.Remove(0, line.IndexOf(";") + 1);
                         sVersion = value.Remove(value.IndexOf(";"));
-                        string url = value;
-                        url = url.Remove(0, url.IndexOf(";") + 1);
+                        string url = value.Remove(0, value.IndexOf(";") + 1);
                         url = url.Remove(url.IndexOf(";"));
                         sUpdateUrl = url;
                     }
@@ -116,7 +115,6 @@ namespace Ralbevel.ApplicationAssembly
             iDateVersion = 0;
 
             int iFieldCount = 1;
-            int iStrPos = 0;
 
             string strNumber = null;
             for (int i = 0; i < sVersion.Length; i++)
@@ -143,12 +141,10 @@ namespace Ralbevel.ApplicationAssembly
                         strNumber = strNumber + sVersion[i];
                         iDateVersion = Convert.ToInt32(strNumber, 10);
                     }
-                    iStrPos++;
                 }
                 else
                 {
                     iFieldCount++;
-                    iStrPos = 0;
                     strNumber = null;
                 }
             }
