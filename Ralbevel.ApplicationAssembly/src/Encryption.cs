@@ -10,7 +10,7 @@ namespace Ralbevel.ApplicationAssembly
         // encryption
         public const string c_sCryptKey = "CRYPT_KEY_PLACEHOLDER";
 
-        private static byte[] EncryptString(byte[] clearText, byte[] Key, byte[] IV)
+        private static byte[] Encrypt(byte[] clearText, byte[] Key, byte[] IV)
         {
             MemoryStream ms = new MemoryStream();
             Rijndael alg = Rijndael.Create();
@@ -19,8 +19,7 @@ namespace Ralbevel.ApplicationAssembly
             CryptoStream cs = new CryptoStream(ms, alg.CreateEncryptor(), CryptoStreamMode.Write);
             cs.Write(clearText, 0, clearText.Length);
             cs.Close();
-            byte[] encryptedData = ms.ToArray();
-            return encryptedData;
+            return ms.ToArray();
         }
 
         public static string EncryptString(string clearText, string Password)
@@ -28,11 +27,11 @@ namespace Ralbevel.ApplicationAssembly
             byte[] clearBytes = System.Text.Encoding.Unicode.GetBytes(clearText);
             PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password,
                 new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
-            byte[] encryptedData = EncryptString(clearBytes, pdb.GetBytes(32), pdb.GetBytes(16));
+            byte[] encryptedData = Encrypt(clearBytes, pdb.GetBytes(32), pdb.GetBytes(16));
             return Convert.ToBase64String(encryptedData);
         }
 
-        private static byte[] DecryptString(byte[] cipherData, byte[] Key, byte[] IV)
+        private static byte[] Decrypt(byte[] cipherData, byte[] Key, byte[] IV)
         {
             MemoryStream ms = new MemoryStream();
             Rijndael alg = Rijndael.Create();
@@ -41,8 +40,7 @@ namespace Ralbevel.ApplicationAssembly
             CryptoStream cs = new CryptoStream(ms, alg.CreateDecryptor(), CryptoStreamMode.Write);
             cs.Write(cipherData, 0, cipherData.Length);
             cs.Close();
-            byte[] decryptedData = ms.ToArray();
-            return decryptedData;
+            return ms.ToArray();
         }
 
         public static string DecryptString(string cipherText, string Password)
@@ -50,7 +48,7 @@ namespace Ralbevel.ApplicationAssembly
             byte[] cipherBytes = Convert.FromBase64String(cipherText);
             PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password,
                new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
-            byte[] decryptedData = DecryptString(cipherBytes, pdb.GetBytes(32), pdb.GetBytes(16));
+            byte[] decryptedData = Decrypt(cipherBytes, pdb.GetBytes(32), pdb.GetBytes(16));
             return System.Text.Encoding.Unicode.GetString(decryptedData);
         }
     }
