@@ -790,7 +790,7 @@ namespace MediaRevealWrapper
             // Länge
             uint titlecount;
             mmr.GetNumberOfTitles(out titlecount);
-            long lLenghtMAX = 0;
+            long lLengthMax = 0;
             int iFirstTitle = 0;
 
             // First pass: picks the title with the longest video as the one to preselect. The
@@ -805,9 +805,9 @@ namespace MediaRevealWrapper
                 
                 long lLength = 0;
                 streamVideo.GetLength(out lLength);
-                if (lLength > lLenghtMAX)
+                if (lLength > lLengthMax)
                 {
-                    lLenghtMAX = lLength;
+                    lLengthMax = lLength;
                     iFirstTitle = title;
                 }
             }
@@ -835,7 +835,7 @@ namespace MediaRevealWrapper
                 // Screensize
                 int iHeight = 0, iWidth = 0;
                 streamVideo.GetFarmeSize(out iWidth, out iHeight);
-                string str = iWidth.ToString() + " x " + iHeight.ToString();
+                string strScreensize = iWidth.ToString() + " x " + iHeight.ToString();
 
                 // Declared inside the title loop, so each title picks its own default audio
                 // stream. It stays 0 ("-") only when the title has no audio streams.
@@ -853,7 +853,7 @@ namespace MediaRevealWrapper
                 uint uiAudioCount;
                 titlestreaminfo.GetNumberOfAudioStreams(out uiAudioCount);
 
-                System.Globalization.CultureInfo culture1;
+                System.Globalization.CultureInfo culture;
                 for (uint ulI = 0; ulI < uiAudioCount; ulI++)
                 {
                     HDX4MediaRevealLib.IMediaRevealAudioStreamDescription streamAudio = null;
@@ -862,21 +862,21 @@ namespace MediaRevealWrapper
                     uint locateid;
                     streamAudio.GetMSLocateID(out locateid);
                     string strLang = "";
-                    culture1 = null;
+                    culture = null;
 
                     // An LCID the framework does not know makes the CultureInfo constructor throw,
                     // and the language name is then left empty. When a later stream matches the
                     // current culture, it replaces the earlier choice, so the last match wins.
                     try
                     {
-                        culture1 = new System.Globalization.CultureInfo((int)locateid);
-                        strLang = culture1.DisplayName;
-                        if (culture1.KeyboardLayoutId == System.Threading.Thread.CurrentThread.CurrentCulture.LCID)
+                        culture = new System.Globalization.CultureInfo((int)locateid);
+                        strLang = culture.DisplayName;
+                        if (culture.KeyboardLayoutId == System.Threading.Thread.CurrentThread.CurrentCulture.LCID)
                             iSelectedLanguageItem = (int)ulI + 1;
                     }
                     catch (Exception)
                     {
-                        culture1 = null;
+                        culture = null;
                     }
                     // With no culture match, this takes effect on the first stream only, making
                     // stream 1 the default. Later iterations see a nonzero value and skip it.
@@ -938,10 +938,10 @@ namespace MediaRevealWrapper
 
 
                 // subpictures
-                System.Collections.ArrayList cols = new System.Collections.ArrayList();
+                System.Collections.ArrayList colSubpictures = new System.Collections.ArrayList();
                 // Same layout as the audio lists. "-" with ID -1 sits at index 0, and subpicture
                 // stream n sits at index n + 1 in both lists.
-                cols.Add("-");
+                colSubpictures.Add("-");
                 System.Collections.ArrayList colStreamsIDs_Sp = new System.Collections.ArrayList();
                 colStreamsIDs_Sp.Add(-1);
                 uint uiSubpictureCount;
@@ -954,14 +954,14 @@ namespace MediaRevealWrapper
 
                     uint locateid;
                     streamSubpic.GetMSLocateID(out locateid);
-                    string str2 = "";
+                    string strLang = "";
                     try
                     {
-                        culture1 = new System.Globalization.CultureInfo((int)locateid);
-                        str2 = culture1.DisplayName;
+                        culture = new System.Globalization.CultureInfo((int)locateid);
+                        strLang = culture.DisplayName;
                     }
                     catch (Exception) { }
-                    cols.Add(str2);
+                    colSubpictures.Add(strLang);
 
 
                     uint streamID = 0;
@@ -1006,7 +1006,7 @@ namespace MediaRevealWrapper
 
 
                 // Item Title
-                MobileVideo4.ucInputDVDTitle item1 = new MobileVideo4.ucInputDVDTitle() { FileName = strDVD + " " + Ralbevel.Localization.TranslationManager.Instance.GetString("IDS_DLG_T0_META_TITLE") + " " + (title + 1) };
+                MobileVideo4.ucInputDVDTitle titleItem = new MobileVideo4.ucInputDVDTitle() { FileName = strDVD + " " + Ralbevel.Localization.TranslationManager.Instance.GetString("IDS_DLG_T0_META_TITLE") + " " + (title + 1) };
                 
                 string strDurationItem = "";
                 if (lLength > 0)
@@ -1023,49 +1023,48 @@ namespace MediaRevealWrapper
                     str00 = String.Format("{0:D2}", iHOURS);
                     str01 = String.Format("{0:D2}", iMINUTES);
                     str02 = String.Format("{0:D2}", iSECONDS);
-                    string strDuration = str00 + ":" + str01 + ":" + str02;
-                    strDurationItem = strDuration;
+                    strDurationItem = str00 + ":" + str01 + ":" + str02;
                 }
-                item1.lDuration = lLength;
-                item1.FileDuration = strDurationItem;
+                titleItem.lDuration = lLength;
+                titleItem.FileDuration = strDurationItem;
                 
                             
-                item1.FileLink = folder;
+                titleItem.FileLink = folder;
                 
-                item1.iTitle = title;
+                titleItem.iTitle = title;
                 uint uiNumberOfChapters;
                 titlestreaminfo.GetNumberOfChapters(out uiNumberOfChapters);
-                item1.iNumberOfChapters = (int)uiNumberOfChapters;
+                titleItem.iNumberOfChapters = (int)uiNumberOfChapters;
 
                 // -1 marks an item as a whole title. Chapter items carry their zero-based chapter
                 // index instead.
-                item1.iChapter = -1;
+                titleItem.iChapter = -1;
                 
 
 
 
                 // Title and chapter items share the same list instances. A change to one list
                 // affects every item of the title.
-                item1.ColLanguages = colLanguages;
-                item1.ColSubpictures = cols;
-                item1.iSelectedLanguage = iSelectedLanguageItem;
+                titleItem.ColLanguages = colLanguages;
+                titleItem.ColSubpictures = colSubpictures;
+                titleItem.iSelectedLanguage = iSelectedLanguageItem;
 
-                item1.ColLanguageIDs = colStreamsIDs;
-                item1.ColSubpictureIDs = colStreamsIDs_Sp;
+                titleItem.ColLanguageIDs = colStreamsIDs;
+                titleItem.ColSubpictureIDs = colStreamsIDs_Sp;
                 
 
-                item1.FileScreensize = str;
-                item1.FileFramerate = strFramerate;
+                titleItem.FileScreensize = strScreensize;
+                titleItem.FileFramerate = strFramerate;
 
-                item1.lStartTime = 0;
-                item1.lDuration = lLength;
-                item1.TitleNode = "+";
-                item1.IsItemSelected = false;
+                titleItem.lStartTime = 0;
+                titleItem.lDuration = lLength;
+                titleItem.TitleNode = "+";
+                titleItem.IsItemSelected = false;
                 // Only the longest title found in the first pass starts selected.
                 if (title == iFirstTitle)
-                    item1.IsItemSelected = true;
+                    titleItem.IsItemSelected = true;
 
-                listBox.Items.Add(item1);
+                listBox.Items.Add(titleItem);
 
 
 
@@ -1077,7 +1076,7 @@ namespace MediaRevealWrapper
                 for (uint ulc = 0; ulc < uiNumberOfChapters1; ulc++)
                 {
                     HDX4MediaRevealLib.MR_CHAPTER_DESCRIPTION stDescriptor = new HDX4MediaRevealLib.MR_CHAPTER_DESCRIPTION();
-                    titlestreaminfo.GetChaptersInfo((UInt32)ulc, out stDescriptor);
+                    titlestreaminfo.GetChaptersInfo(ulc, out stDescriptor);
 
                     // Item
                     MobileVideo4.ucInputDVDChapter item = new MobileVideo4.ucInputDVDChapter() { FileName = strDVD + " " + Ralbevel.Localization.TranslationManager.Instance.GetString("IDS_DLG_T0_META_TITLE") + " " + (title + 1) + " - " + Ralbevel.Localization.TranslationManager.Instance.GetString("IDS_DLG_T0_CHAPTER") + " " + (ulc + 1) };
@@ -1101,8 +1100,7 @@ namespace MediaRevealWrapper
                         str00 = String.Format("{0:D2}", iHOURS);
                         str01 = String.Format("{0:D2}", iMINUTES);
                         str02 = String.Format("{0:D2}", iSECONDS);
-                        string strDur = str00 + ":" + str01 + ":" + str02;
-                        strDuration = strDur;
+                        strDuration = str00 + ":" + str01 + ":" + str02;
                     }
                     item.FileDuration = strDuration;
                     
@@ -1113,13 +1111,13 @@ namespace MediaRevealWrapper
                     item.IsItemSelected = true;
 
                     item.ColLanguages = colLanguages;
-                    item.ColSubpictures = cols;
+                    item.ColSubpictures = colSubpictures;
                     item.iSelectedLanguage = iSelectedLanguageItem;
 
                     item.ColLanguageIDs = colStreamsIDs;
                     item.ColSubpictureIDs = colStreamsIDs_Sp;
                     
-                    item.FileScreensize = str;
+                    item.FileScreensize = strScreensize;
                     item.FileFramerate = strFramerate;
 
                     // Chapter items keep the component's own start time and length values (100-ns
