@@ -113,8 +113,7 @@ namespace MobileVideo4
             sLastDVDDir = AppHelper.Instance.GetRegistryString("Input", "LastDVDPath", null);
 
             // Set highlight colors of listboxen:
-            SolidColorBrush myBrush = new SolidColorBrush();
-            myBrush = (SolidColorBrush)this.FindResource("Brush_Gui2ndColor");
+            SolidColorBrush myBrush = (SolidColorBrush)this.FindResource("Brush_Gui2ndColor");
             // Overriding HighlightBrushKey in this control's resources recolors the selection
             // highlight of the list boxes inside it.
             this.Resources.Add(System.Windows.SystemColors.HighlightBrushKey, myBrush);
@@ -224,9 +223,9 @@ namespace MobileVideo4
 
             // This is always true, so folders are always scanned recursively. A subfolder that
             // can't be read, such as a system folder of a drive root, is passed over.
-            bool bTemp = true;
+            bool bRecursive = true;
 
-            if (bTemp == true)
+            if (bRecursive == true)
             {
                 try
                 {
@@ -382,7 +381,7 @@ namespace MobileVideo4
             sLastDVDDir = dlgFolder.SelectedPath;
             AppHelper.Instance.SetRegistryString("Input", "LastDVDPath", sLastDVDDir);
 
-            bool bTemp = false;
+            bool bFoundIFO = false;
 
             FileInfo[] fi = null;
             try
@@ -392,18 +391,18 @@ namespace MobileVideo4
                 fi = di.GetFiles("VIDEO_TS.IFO", SearchOption.AllDirectories);
                 if (fi.Length <= 0)
                 {
-                    bTemp = false;
+                    bFoundIFO = false;
                 }
                 else
                 {
-                    bTemp = true;
+                    bFoundIFO = true;
                 }
             }
             catch
             {
-                bTemp = false;
+                bFoundIFO = false;
             }
-            if (bTemp == true)
+            if (bFoundIFO == true)
             {
                 AddDVD(dlgFolder.SelectedPath);
             }
@@ -1032,10 +1031,8 @@ namespace MobileVideo4
                 tagMetaTitle = fileTag.Tag.Title;
                 tagMetaAlbum = fileTag.Tag.Album;
                 // A missing track or year reads as 0, so those fields become "0" rather than null.
-                uint iTemp2 = fileTag.Tag.Track;
-                tagMetaTrack = iTemp2.ToString();
-                uint iTemp3 = fileTag.Tag.Year;
-                tagMetaYear = iTemp3.ToString();
+                tagMetaTrack = fileTag.Tag.Track.ToString();
+                tagMetaYear = fileTag.Tag.Year.ToString();
                 tagMetaComment = fileTag.Tag.Comment;
             }
             catch
@@ -1058,8 +1055,7 @@ namespace MobileVideo4
                     // pic.Data.Data is the raw image bytes from the tag. Image.FromStream decodes
                     // them, and Save writes the decoded image to the temporary path.
                     MemoryStream ms = new MemoryStream(pic.Data.Data);
-                    System.Drawing.Image img;
-                    img = System.Drawing.Image.FromStream(ms);
+                    System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
                     // Erzeugt temporäre Datei!
                     try
                     {
