@@ -194,9 +194,8 @@ namespace MobileVideo4
             }
 
             // Extension is pre selected
-            string strExt = null;
             XmlNode fileExt = elemProfile.SelectSingleNode("m_CmFile/sFileExt/@defValue");
-            strExt = fileExt.Value;
+            string strExt = fileExt.Value;
             g_sProfile = xmlProfileDoc.InnerXml;
             g_sExtension = strExt;
         }
@@ -307,17 +306,15 @@ namespace MobileVideo4
                 mainWindow.TaskbarItemInfo.ProgressState = System.Windows.Shell.TaskbarItemProgressState.None;
 
                 // Shutdown
-                if (checkBoxShutdown.IsChecked == true && checkBoxShutdown.IsChecked != null)
+                if (checkBoxShutdown.IsChecked == true)
                     System.Diagnostics.Process.Start("Shutdown", "-s -f -t 0");
                 
             }
         }
 
-        void ConvertCurFile(ucInputItem currentItem)
+        void ConvertCurFile(ucInputItem curItem)
         {
-            ucInputItem curItem = currentItem;
-
-            string outputDir = mainWindow.ctrlInputList.txtOutputPath.Text; ;
+            string outputDir = mainWindow.ctrlInputList.txtOutputPath.Text;
             // The last character of the path is checked so the encoder always gets a directory
             // ending in a backslash.
             if (!outputDir.EndsWith("\\"))
@@ -344,10 +341,8 @@ namespace MobileVideo4
 
         }
 
-        void ConvertDVDTitle(ucInputDVDTitle currentTitle)
+        void ConvertDVDTitle(ucInputDVDTitle curTitle)
         {
-            ucInputDVDTitle curTitle = currentTitle;
-
             double dStartTime = 0;
             double dStopTime = 0;
 
@@ -371,7 +366,7 @@ namespace MobileVideo4
             int iCurSubpictureIndex = (int)curTitle.ColSubpictureIDs[curTitle.iSelectedSubpicture];
 
             // Trim output path string
-            string outputDir = mainWindow.ctrlInputList.txtOutputPath.Text; ;
+            string outputDir = mainWindow.ctrlInputList.txtOutputPath.Text;
             if (!outputDir.EndsWith("\\"))
                 outputDir = outputDir + "\\";
 
@@ -397,10 +392,8 @@ namespace MobileVideo4
 
         }
 
-        void ConvertDVDChapter(ucInputDVDChapter currentChapter)
+        void ConvertDVDChapter(ucInputDVDChapter curChapter)
         {
-            ucInputDVDChapter curChapter = currentChapter;
-
             double dStartTime = 0;
             double dStopTime = 0;
 
@@ -419,7 +412,7 @@ namespace MobileVideo4
             int iCurSubpictureIndex = (int)curChapter.ColSubpictureIDs[curChapter.iSelectedSubpicture];
 
             // Trim output path string
-            string outputDir = mainWindow.ctrlInputList.txtOutputPath.Text; ;
+            string outputDir = mainWindow.ctrlInputList.txtOutputPath.Text;
             if (!outputDir.EndsWith("\\"))
                 outputDir = outputDir + "\\";
 
@@ -526,8 +519,7 @@ namespace MobileVideo4
                 string sMinutes = String.Format("{0:D2}", remainingTime_Min);
                 string sSeconds = String.Format("{0:D2}", iRemainingSec);
 
-                string sRemainTime = sHours + ":" + sMinutes + ":" + sSeconds;
-                txtTimeRemaining.Text = sRemainTime;
+                txtTimeRemaining.Text = sHours + ":" + sMinutes + ":" + sSeconds;
             }
 
             try
@@ -535,7 +527,7 @@ namespace MobileVideo4
                 mainWindow.TaskbarItemInfo.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Normal;
                 // The taskbar expects a value from 0 to 1, so the overall percentage is divided by
                 // 100.
-                mainWindow.TaskbarItemInfo.ProgressValue = (progressAll.Value / iSelectedAll) / (double)100;
+                mainWindow.TaskbarItemInfo.ProgressValue = (progressAll.Value / iSelectedAll) / 100;
             }
             catch (Exception ex)
             {
@@ -605,11 +597,9 @@ namespace MobileVideo4
             {
                 // Convert.ToInt32 on null returns 0, so a missing track is written as 0. Text that
                 // is not a number throws, and the track is left unchanged.
-                Int32 itrack = Convert.ToInt32(sCurMetaTrack);
-                tagfile.Tag.Track = (uint)itrack;
+                tagfile.Tag.Track = (uint)Convert.ToInt32(sCurMetaTrack);
             }
             catch (Exception ex)
-
             {
                 System.Diagnostics.Trace.WriteLine(ex.Message, "ucConvert");
             }
@@ -619,11 +609,9 @@ namespace MobileVideo4
             {
                 // The same rule applies to the year: null gives 0, and text that is not a number
                 // leaves the year unchanged.
-                Int32 iyear = Convert.ToInt32(sCurMetaYear);
-                tagfile.Tag.Year = (uint)iyear;
+                tagfile.Tag.Year = (uint)Convert.ToInt32(sCurMetaYear);
             }
             catch (Exception ex)
-
             {
                 System.Diagnostics.Trace.WriteLine(ex.Message, "ucConvert");
             }
