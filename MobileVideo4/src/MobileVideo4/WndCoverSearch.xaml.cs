@@ -125,7 +125,7 @@ namespace MobileVideo4
 
             foreach (string item in resultlist)
             {
-                coverList.Add((object)item);
+                coverList.Add(item);
             }
         }
 
@@ -206,18 +206,16 @@ namespace MobileVideo4
             // download cover-file
             if (this.sCurCoverPath != null)
             {
-                WebClient webon = new WebClient();
+                WebClient webClient = new WebClient();
 
                 try
                 {
-                    // get temp dir path and build temp file path
-                    string sTempPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
                     // A random name gives every download its own file, so covers already assigned
                     // elsewhere are not overwritten.
                     String sTempFile = System.IO.Path.Combine(mainWindow.g_sCoverPath, System.IO.Path.GetRandomFileName() + ".jpg");
 
                     // download file
-                    webon.DownloadFile(this.sCurCoverPath, sTempFile);
+                    webClient.DownloadFile(this.sCurCoverPath, sTempFile);
 
                     // From here on, sCurCoverPath is the local file that ResizeCover overwrites
                     // and the list items receive.
@@ -231,7 +229,7 @@ namespace MobileVideo4
                 }
                 finally
                 {
-                    webon.Dispose();
+                    webClient.Dispose();
                 }
             }
 
@@ -279,7 +277,7 @@ namespace MobileVideo4
                         ((ucInputDVDChapter)this.mainWindow.ctrlInputList.inputList.Items[selectedIndex + i + 1]).CoverLink = this.sCurCoverPath;
 
                         // if the item is actually playing, update cover in player
-                        if (mainWindow.ctrlInputList.inputList.SelectedItem == (object)((ucInputDVDChapter)this.mainWindow.ctrlInputList.inputList.Items[selectedIndex + i + 1]))
+                        if (mainWindow.ctrlInputList.inputList.SelectedItem == ((ucInputDVDChapter)this.mainWindow.ctrlInputList.inputList.Items[selectedIndex + i + 1]))
                         {
                             // The player is refreshed when one of the updated chapters is the
                             // selected item.

@@ -218,18 +218,14 @@ namespace MobileVideo4
 
         private void LoadVideoProfile(string path)
         {
-            string strPath = null;
-
-            strPath = path;
-
-            if (strPath == null) return;
+            if (path == null) return;
 
             {
                 currentProfile = path;
 
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.Load(strPath);
+                doc.Load(path);
                 XmlElement root = doc.DocumentElement;
                 XmlNode node = null;
 
@@ -355,7 +351,6 @@ namespace MobileVideo4
                     double dValue = Convert.ToInt32(value, 10);
                     // Frame rates are stored in thousandths, so 29970 becomes 29.97.
                     dValue = dValue / 1000.0;
-                    string.Format("{0:N3}", dValue);
                     comboFramerate.Items.Add(dValue);
                 }
                 comboFramerate.SelectedIndex = mc.Count - 1;
@@ -514,8 +509,7 @@ namespace MobileVideo4
 
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            string fileName = path;
-            doc.Load(fileName);
+            doc.Load(path);
             XmlElement root = doc.DocumentElement;
             XmlNode node = root.SelectSingleNode("m_CmFile/m_CmVideo/vEncoders");
             node = node.FirstChild;

@@ -201,12 +201,12 @@ namespace MobileVideo4
                         // title at 4 with 3 chapters means items 5, 6 and 7. If the title is not
                         // found, itemPos stays 0 and the chapters are read from the top of the
                         // list.
-                        ucInputDVDChapter cip = (ucInputDVDChapter)mainWindow.ctrlInputList.inputList.Items[itemPos+i+1];
-                        cip.MetaArtist = txtMetaArtist.Text;
-                        cip.MetaTitle = txtMetaTitle.Text;
-                        cip.MetaAlbum = txtMetaAlbum.Text;
-                        cip.MetaTrack = txtMetaTrack.Text;
-                        cip.MetaYear = txtMetaYear.Text;
+                        ucInputDVDChapter chapterItem = (ucInputDVDChapter)mainWindow.ctrlInputList.inputList.Items[itemPos+i+1];
+                        chapterItem.MetaArtist = txtMetaArtist.Text;
+                        chapterItem.MetaTitle = txtMetaTitle.Text;
+                        chapterItem.MetaAlbum = txtMetaAlbum.Text;
+                        chapterItem.MetaTrack = txtMetaTrack.Text;
+                        chapterItem.MetaYear = txtMetaYear.Text;
                     }
                 }
                 catch(Exception)
