@@ -29,7 +29,7 @@ namespace MobileVideo4
 			}
 			catch (Exception e)
 			{
-				EMExceptionReporter eReporter = new EMExceptionReporter(e);
+				new EMExceptionReporter(e);
 			}
 		}
 
@@ -38,7 +38,7 @@ namespace MobileVideo4
 		/// </summary>
 		static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
 		{
-			EMExceptionReporter eReporter = new EMExceptionReporter(e.ExceptionObject as Exception);
+			new EMExceptionReporter(e.ExceptionObject as Exception);
 		}
 	}
 }

@@ -321,7 +321,7 @@ namespace MobileVideo4
 			IntPtr ipMonitor = new System.Windows.Interop.WindowInteropHelper(this).Handle;
 			System.Windows.Forms.Screen sMonitor = System.Windows.Forms.Screen.FromHandle(ipMonitor);
 
-			int iIsMaximized = (int)Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "IsMaximized", 0);
+			int iIsMaximized = Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "IsMaximized", 0);
 			if (iIsMaximized == 1)
 			{
 				btnMaximize_Click(null, null);
@@ -333,8 +333,8 @@ namespace MobileVideo4
 			// Is different Resolution ?
 			try
 			{
-				iMonitorWidth = (int)Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastMonitorWidth", 0);
-				iMonitorHeight = (int)Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastMonitorHeight", 0);
+				iMonitorWidth = Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastMonitorWidth", 0);
+				iMonitorHeight = Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastMonitorHeight", 0);
 
 				if (iMonitorWidth == sMonitor.Bounds.Width)
 				{
@@ -367,8 +367,8 @@ namespace MobileVideo4
 			double iHeight;
 			try
 			{
-				iWidth = (int)Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastWidth", 0);
-				iHeight = (int)Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastHeight", 0);
+				iWidth = Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastWidth", 0);
+				iHeight = Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastHeight", 0);
 
 				this.Width = iWidth;
 				this.Height = iHeight;
@@ -383,14 +383,14 @@ namespace MobileVideo4
 			double iScreenHeight;
 			try
 			{
-				iX = (int)Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastX", 0);
-				iY = (int)Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastY", 0);
+				iX = Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastX", 0);
+				iY = Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastY", 0);
 
 				this.Left = iX;
 				this.Top = iY + 22;
 
-				iScreenWidth = (int)Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastMonitorWidth", 0);
-				iScreenHeight = (int)Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastMonitorHeight", 0);
+				iScreenWidth = Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastMonitorWidth", 0);
+				iScreenHeight = Ralbevel.ApplicationUtils.AppHelper.Instance.GetRegistryInt("", "LastMonitorHeight", 0);
 				// A saved corner past the saved monitor size, for example X 2000 on a 1920-wide
 				// screen, resets the window to 0,0.
 				if (iX >= iScreenWidth || iY >= iScreenHeight)
